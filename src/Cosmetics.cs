@@ -4,8 +4,6 @@ using System.Text;
 using UnityEngine;
 using Five;
 
-using I2.Loc;
-
 namespace Water
 {
     /// <summary>

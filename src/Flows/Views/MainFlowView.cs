@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using Five;
 using Hcg;
-using Five.Cache;
 using Five.Module.Launcher;
 using Facebook.Unity;
 using TMPro;

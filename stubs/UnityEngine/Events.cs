@@ -1,0 +1,50 @@
+// Stand-in for UnityEngine.Events: UnityAction and UnityEvent with runtime listeners.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.Events
+{
+	public delegate void UnityAction();
+	public delegate void UnityAction<T0>(T0 arg0);
+	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+
+	public abstract class UnityEventBase
+	{
+		protected readonly List<Delegate> listeners = new List<Delegate>();
+
+		public void RemoveAllListeners() => listeners.Clear();
+
+		/// <summary>Instantiate's copy: listeners on copied objects are pointed at the copies.</summary>
+		internal UnityEventBase Copy(Func<Delegate, Delegate> map)
+		{
+			UnityEventBase copy = (UnityEventBase)Activator.CreateInstance(GetType());
+			copy.listeners.AddRange(listeners.Select(map));
+			return copy;
+		}
+	}
+
+	public class UnityEvent : UnityEventBase
+	{
+		public void AddListener(UnityAction call) => listeners.Add(call);
+		public void RemoveListener(UnityAction call) => listeners.Remove(call);
+
+		public void Invoke()
+		{
+			foreach (UnityAction call in listeners.ToList())
+				call();
+		}
+	}
+
+	public class UnityEvent<T0> : UnityEventBase
+	{
+		public void AddListener(UnityAction<T0> call) => listeners.Add(call);
+		public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
+
+		public void Invoke(T0 arg0)
+		{
+			foreach (UnityAction<T0> call in listeners.ToList())
+				call(arg0);
+		}
+	}
+}

@@ -1,0 +1,41 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Reflection;
+using Example;
+using Five;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Water.Tests
+{
+	/// <summary>Starts the game as the example does, on a new device, for one test.</summary>
+	public static class Game
+	{
+		/// <summary>
+		/// A fresh persistent data folder (or the given one); seed writes prefs before start-up.
+		/// </summary>
+		public static string Start(SystemLanguage language = SystemLanguage.English, Action seed = null, string data = null)
+		{
+			Host.Reset();
+			data ??= Path.Combine(Path.GetTempPath(), "water-tests", Guid.NewGuid().ToString("N"));
+			Application.persistentDataPath = data;
+			Application.systemLanguage = language;
+			Debug.quiet = true;
+			if (seed != null)
+			{
+				SecurePrefs.Load(Path.Combine(data, Albeza.AlbezaController.SecurePrefsFile));
+				seed();
+				SecurePrefs.Save();
+			}
+			// Cosmetics.Init fills static tables once per process; a new device starts without them.
+			foreach (string table in new[] { "watersDict", "glassesDict", "pencilsDict" })
+				((IDictionary)typeof(Cosmetics).GetField(table, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			Scenes.Install();
+			Scenes.LoadMain();
+			return data;
+		}
+	}
+}
