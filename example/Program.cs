@@ -38,9 +38,13 @@ namespace Example
 			LevelsController levels = UnityEngine.Object.FindObjectOfType<LevelsController>();
 			PrintChapters(levels);
 
+			TapLocked(levels.categoryContent.Cast<Transform>().Select(t => t.GetComponent<LevelsCategoryItem>())
+				.FirstOrDefault(item => item != null && item.panelLocked.gameObject.activeSelf), item => item.OnClick());
 			levels.categoryContent.GetChild(0).GetComponent<LevelsCategoryItem>().OnClick();
 			Scenes.Settle();
 			PrintLevels(levels);
+			TapLocked(levels.levelContent.Cast<Transform>().Select(t => t.GetComponent<LevelsItem>())
+				.FirstOrDefault(item => item.panelLocked.gameObject.activeSelf), item => item.OnClick());
 
 			levels.levelContent.GetChild(0).GetComponent<LevelsItem>().OnClick();
 			Scenes.Settle();
@@ -64,6 +68,18 @@ namespace Example
 			if (fresh)
 				Directory.Delete(data, true);
 			return 0;
+		}
+
+		/// <summary>Taps a locked tile, prints the popup that opens and closes it.</summary>
+		static void TapLocked<T>(T item, Action<T> tap) where T : Component
+		{
+			if (item == null)
+				return;
+			Console.WriteLine($"-- taps {item.name} (locked) --");
+			tap(item);
+			MNPopup popup = MNPopup.Last;
+			Console.WriteLine("popup " + popup);
+			popup.Press(Localization.GetText("ok"));
 		}
 
 		static void PrintHome()

@@ -21,6 +21,10 @@ namespace Example
 			MainFlowView view = Host.Build<MainFlowView>("MainFlowView", null, true,
 				("inkStars", 3), ("stars", 3), ("starEffects", 3), ("confetti", 4), ("animatedTransforms", 2));
 			view.tutorialGacha.gameObject.AddComponent<Image>();
+			foreach (Component face in new Component[] { view.buttonHintFree, view.buttonHintInventory, view.buttonHintBuy, view.buttonHintVideo, view.buttonHintWatchAds })
+				face.transform.SetParent(view.buttonHint.transform);
+			foreach (Component part in new Component[] { view.panelHintButtonHint, view.panelHintPrice, view.panelHintQuantity })
+				part.transform.SetParent(view.panelHintAndSkip);
 			foreach (Component hidden in new Component[] { view.tutorialGacha, view.buttonGacha, view.buttonGachaBall, view.buttonFreeWater, view.buttonFreeGlass, view.buttonFreePencil, view.buttonRateUs })
 				hidden.gameObject.SetActive(false);
 			foreach (GameObject effect in view.starEffects.Concat(view.confetti))
@@ -77,7 +81,10 @@ namespace Example
 					Host.Build<PanelHints>();
 					break;
 				case "Levels":
-					Host.Build<LevelsController>(null, null, false, ("starImages", 3));
+					LevelsController levels = Host.Build<LevelsController>(null, null, false, ("starImages", 3));
+					levels.comingSoon.SetParent(levels.categoryContent);
+					levels.levelPrefab.starActive = new Sprite { name = "star_active" };
+					levels.levelPrefab.starInactive = new Sprite { name = "star_inactive" };
 					break;
 				case "Game":
 					Host.Build<CameraEx>("Main Camera");

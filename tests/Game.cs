@@ -30,7 +30,11 @@ namespace Water.Tests
 				seed();
 				SecurePrefs.Save();
 			}
-			// Cosmetics.Init fills static tables once per process; a new device starts without them.
+			// A new device is a new process: the game's static state starts afresh.
+			Water.Flows.Views.MainFlowView.ResetRetryCounter();
+			GameController.showHintOnRetry = false;
+			ShopController.currentTabIndex = 0;
+			// Cosmetics.Init fills static tables once per process.
 			foreach (string table in new[] { "watersDict", "glassesDict", "pencilsDict" })
 				((IDictionary)typeof(Cosmetics).GetField(table, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 			Scenes.Install();

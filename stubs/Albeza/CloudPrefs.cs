@@ -25,7 +25,6 @@ namespace Albeza
 				Dictionary<string, byte[]> cloud = Read();
 				foreach (KeyValuePair<string, byte[]> pair in queued)
 					cloud[pair.Key] = pair.Value;
-				Directory.CreateDirectory(Application.persistentDataPath);
 				System.IO.File.WriteAllBytes(File, JsonSerializer.SerializeToUtf8Bytes(cloud));
 				queued.Clear();
 				return true;

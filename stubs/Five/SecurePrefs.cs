@@ -30,7 +30,6 @@ namespace Five
 		{
 			if (file == null)
 				return;
-			Directory.CreateDirectory(Path.GetDirectoryName(file));
 			File.WriteAllBytes(file, Serialize());
 		}
 

@@ -86,7 +86,14 @@ namespace UnityEngine
 		public static string productName = "Water";
 		public static string version = "1.0";
 		public static SystemLanguage systemLanguage = SystemLanguage.English;
-		public static string persistentDataPath = Path.Combine(Path.GetTempPath(), "water-data");
+		static string dataPath;
+
+		/// <summary>The app's own folder on the device; it exists from the moment it is set.</summary>
+		public static string persistentDataPath
+		{
+			get => dataPath;
+			set => Directory.CreateDirectory(dataPath = value);
+		}
 	}
 
 	/// <summary>

@@ -463,7 +463,7 @@ namespace Water.Flows.Views
 				if (playerIdleDuration > 10f)
 				{
 					RectTransform rectTransform = buttonHint.transform as RectTransform;
-					if (panelHintButtonHint.gameObject.activeSelf)
+					if (panelHintButtonHint.gameObject.activeInHierarchy)
 					{
 						rectTransform = panelHintButtonHint.transform as RectTransform;
 					}
