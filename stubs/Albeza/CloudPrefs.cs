@@ -29,7 +29,7 @@ namespace Albeza
 				queued.Clear();
 				return true;
 			}
-			catch (IOException)
+			catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
 			{
 				return false;
 			}
