@@ -86,7 +86,7 @@ namespace Example
 		{
 			MainController home = MainController.Instance;
 			Console.WriteLine("== Home ==");
-			Console.WriteLine($"{home.levelText.text}; water {Cosmetics.GetUsedWater().id}, glass {Cosmetics.GetUsedGlass().id}, pencil {Cosmetics.GetUsedPencil().id}; "
+			Console.WriteLine($"water {Cosmetics.GetUsedWater().id}, glass {Cosmetics.GetUsedGlass().id}, pencil {Cosmetics.GetUsedPencil().id}; "
 				+ $"coins {PanelCoins.Instance.coinsText.text}, hints {PanelHints.Instance.hintsText.text}");
 			Console.WriteLine("promotions: " + string.Join(", ", new[] { home.promoBundle1, home.promoBundleStarter, home.promoBundleSuper, home.promoBundleSnow }
 				.Where(p => p.gameObject.activeSelf).Select(p => p.name)));

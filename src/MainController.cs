@@ -1,7 +1,5 @@
-using System.Collections.Generic;
 using Five;
 using Hcg;
-using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -15,7 +13,6 @@ namespace Water
 	public class MainController : SceneSingleton<MainController>
 	{
 		public RectTransform panelHome;
-		public TextMeshProUGUI levelText;
 		public Image waterImage;
 		public Image glassImage;
 		public Image glassFaceImage;
@@ -34,7 +31,6 @@ namespace Water
 		{
 			PanelFade.Hide();
 			panelHome.gameObject.SetActive(true);
-			levelText.text = Localization.GetText("level_title", new Dictionary<string, string> { { "0", AppController.Instance.CurrentLevel.ToString() } });
 			UpdateObjects();
 			UpdatePromoVisibility();
 		}

@@ -13,8 +13,6 @@ namespace UnityEngine.Events
 	{
 		protected readonly List<Delegate> listeners = new List<Delegate>();
 
-		public void RemoveAllListeners() => listeners.Clear();
-
 		/// <summary>Instantiate's copy: listeners on copied objects are pointed at the copies.</summary>
 		internal UnityEventBase Copy(Func<Delegate, Delegate> map)
 		{

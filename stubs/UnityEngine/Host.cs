@@ -250,13 +250,6 @@ namespace UnityEngine
 			return c;
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner)
-		{
-			foreach (Coroutine c in coroutines)
-				if (c.owner == owner)
-					c.done = true;
-		}
-
 		static bool IsReady(Coroutine c)
 		{
 			if (c.done)
