@@ -14,13 +14,24 @@ namespace Water.Tests
 	/// <summary>Starts the game as the example does, on a new device, for one test.</summary>
 	public static class Game
 	{
+		static readonly string root = Path.Combine(Path.GetTempPath(), "water-tests");
+
+		static Game()
+		{
+			// The devices of an earlier run are gone.
+			if (Directory.Exists(root))
+			{
+				Directory.Delete(root, true);
+			}
+		}
+
 		/// <summary>
 		/// A fresh persistent data folder (or the given one); seed writes prefs before start-up.
 		/// </summary>
 		public static string Start(SystemLanguage language = SystemLanguage.English, Action seed = null, string data = null)
 		{
 			Host.Reset();
-			data ??= Path.Combine(Path.GetTempPath(), "water-tests", Guid.NewGuid().ToString("N"));
+			data ??= Path.Combine(root, Guid.NewGuid().ToString("N"));
 			Application.persistentDataPath = data;
 			Application.systemLanguage = language;
 			Debug.quiet = true;
