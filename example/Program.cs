@@ -75,7 +75,7 @@ namespace Example
 		{
 			if (item == null)
 				return;
-			Console.WriteLine($"-- taps {item.name} (locked) --");
+			Console.WriteLine($"-- taps a locked {typeof(T).Name} --");
 			tap(item);
 			MNPopup popup = MNPopup.Last;
 			Console.WriteLine("popup " + popup);
