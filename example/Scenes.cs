@@ -109,6 +109,9 @@ namespace Example
 				case "TutorialChallenges":
 					Host.Build<TutorialChallengesController>();
 					break;
+				case "TutorialStars":
+					Host.Build<TutorialStarsController>();
+					break;
 			}
 		}
 	}

@@ -95,7 +95,8 @@ namespace Water.Tests
 			MainFlowView tutorial = Complete(1, 1f);
 			Assert.Equal(new[] { "buttonGacha" }, Shown(tutorial));
 			Assert.True(tutorial.tutorialGacha.gameObject.activeSelf);
-			SceneManager.UnloadSceneAsync("TutorialStars");
+			HudTests.Play(2);
+			TutorialStarsController.Instance.Close();
 			Assert.Equal(new[] { "buttonRateUs" }, Shown(Complete(2, 1f)));
 			Assert.DoesNotContain("buttonRateUs", Shown(Complete(3, 1f)));
 			MainFlowView view = Complete(4, 1f);

@@ -121,8 +121,7 @@ namespace Water.Tests
 			DrawUnits(2f);
 			Assert.Equal(0f, DrawController.Instance.InkUsed);
 
-			// The tutorial scene closes itself.
-			SceneManager.UnloadSceneAsync("TutorialStars");
+			TutorialStarsController.Instance.Close();
 			Host.Frames(2);
 			DrawUnits(2f);
 			Assert.Equal(2f, DrawController.Instance.InkUsed, 2);
