@@ -1,3 +1,6 @@
+using Console = System.Console;
+using System.IO;
+using System.Linq;
 using Albeza;
 using Example;
 using Five;
@@ -72,18 +75,36 @@ namespace Water.Tests
 		public void RetryLogsAndReloadsTheLevelAndHomeAndTheLevelListLeaveIt()
 		{
 			Game.Start();
-			CompletionTests.Complete(6, 1f).Retry();
-			Assert.Equal("player.retryLevel", Tracker.Instance.events[^1].id);
-			Assert.Equal(1L, Tracker.Instance.events[^1].payload["retryOrder"]);
-			Scenes.Settle();
-			Assert.Equal(6, GameController.Instance.CurrentLevel);
-			Assert.False(GameController.Instance.IsCompleted);
-			Assert.Equal(1, MainFlowView.retryCount);
+			StringWriter errors = new StringWriter();
+			TextWriter console = Console.Error;
+			Console.SetError(errors);
+			try
+			{
+				MainFlowView view = HudTests.Play(6);
+				HudTests.DrawUnits(1f);
+				Line line = DrawController.Instance.Lines.Single();
+				view.Retry();
+				Assert.Equal("player.retryLevel", Tracker.Instance.events[^1].id);
+				Assert.Equal(1L, Tracker.Instance.events[^1].payload["retryOrder"]);
+				Scenes.Settle();
+				Assert.Equal(6, GameController.Instance.CurrentLevel);
+				Assert.False(GameController.Instance.IsCompleted);
+				Assert.Equal(1, MainFlowView.retryCount);
+				Assert.Empty(line.colliders);
 
-			GameController.Instance.View.Home();
-			Scenes.Settle();
-			Assert.False(Loaded("Game"));
-			Assert.True(MainController.Instance.panelHome.gameObject.activeSelf);
+				HudTests.DrawUnits(1f);
+				line = DrawController.Instance.Lines.Single();
+				GameController.Instance.View.Home();
+				Scenes.Settle();
+				Assert.False(Loaded("Game"));
+				Assert.True(MainController.Instance.panelHome.gameObject.activeSelf);
+				Assert.Empty(line.colliders);
+				Assert.Equal(string.Empty, errors.ToString());
+			}
+			finally
+			{
+				Console.SetError(console);
+			}
 
 			CompletionTests.Complete(6, 1f).ChooseLevels();
 			Scenes.Settle();

@@ -26,6 +26,7 @@ namespace Water.Flows.Views
 			PanelFade.Show(() =>
 			{
 				HcgController.Instance.EnableInput();
+				DrawController.Instance.ClearLines();
 				AppController.Instance.ClearSpawnedObjects();
 				SceneManager.UnloadSceneAsync("Game");
 				MainController.Instance.Start();
@@ -43,6 +44,7 @@ namespace Water.Flows.Views
 			PanelFade.Show(() =>
 			{
 				HcgController.Instance.EnableInput();
+				DrawController.Instance.ClearLines();
 				AppController.Instance.ClearSpawnedObjects();
 				SceneManager.UnloadSceneAsync("Game");
 				GameController.SetGameInfo(gameClass, level);
