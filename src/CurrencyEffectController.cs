@@ -47,7 +47,8 @@ namespace Water
 				yield return null;
 			}
 			Destroy(icon);
-			to.DOPunchScale(Vector3.one * 0.2f, 0.2f);
+			if (!DOTween.IsTweening(to, true))
+				to.DOPunchScale(Vector3.one * 0.2f, 0.2f);
 		}
 	}
 }

@@ -274,6 +274,12 @@ namespace Water.Tests
 			App.AddHints(2, "spin");
 			Assert.Equal(hints + 4, App.AddHints(-1, "hint"));
 			Assert.Equal((1L, 3L, 2L), (SecurePrefs.GetLong(AppController.TkHintUsage), SecurePrefs.GetLong(AppController.TkHintFromIAP), SecurePrefs.GetLong(AppController.TkHintFromSpin)));
+
+			// Coin and hint icons fly to their counters; each panel is back at its size once they have landed.
+			Buy("bundle.1");
+			Host.RunFor(2f);
+			Assert.Equal(1f, PanelCoins.Instance.transform.localScale.x, 3);
+			Assert.Equal(1f, PanelHints.Instance.transform.localScale.x, 3);
 		}
 
 		// J13
