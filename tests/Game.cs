@@ -33,6 +33,8 @@ namespace Water.Tests
 			Host.Reset();
 			data ??= Path.Combine(root, Guid.NewGuid().ToString("N"));
 			Application.persistentDataPath = data;
+			// Each test's player has an empty cloud of their own.
+			Albeza.CloudPrefs.folder = Path.Combine(root, "cloud-" + Guid.NewGuid().ToString("N"));
 			Application.systemLanguage = language;
 			Debug.quiet = true;
 			if (seed != null)

@@ -334,7 +334,7 @@ namespace Water.Tests
 
 		// J14
 		[Fact]
-		public void ACloudSaveIsRestoredKeepingTheConsentsAndMainReloads()
+		public void ACloudSaveIsRestoredOnAnotherDeviceKeepingItsConsentsAndMainReloads()
 		{
 			Game.Start();
 			App.AddCoins(1234, "test");
@@ -343,13 +343,17 @@ namespace Water.Tests
 			Assert.Equal(("Save", "Your progress is saved in the cloud."), (MNPopup.Last.title, MNPopup.Last.message));
 			MNPopup.Last.Press("OK");
 
-			App.AddCoins(-1000, "shop");
+			// A second device of the same player: its own data folder, the same cloud.
+			string cloud = CloudPrefs.folder;
+			Game.Start();
+			CloudPrefs.folder = cloud;
+			long fresh = App.Coins;
 			SecurePrefs.SetBool("gdpr_analytics", true);
 			SecurePrefs.SetBool("gdpr_ads", true);
 			MainController home = MainController.Instance;
 			App.LoadFromCloud();
 			Assert.Equal("Your progress was found in the cloud. Load it now?", MNPopup.Last.message);
-			Assert.Equal(saved - 1000, App.Coins);
+			Assert.Equal(fresh, App.Coins);
 			MNPopup.Last.Press("OK");
 			Assert.Equal(saved, App.Coins);
 			Assert.True(AlbezaController.Instance.AnalyticsConsent && AlbezaController.Instance.AdsConsent);
@@ -361,7 +365,7 @@ namespace Water.Tests
 		[Fact]
 		public void CloudHandlesNoDataADamagedCopyAFailedSaveAndWaitsForThePrefs()
 		{
-			string data = Game.Start();
+			Game.Start();
 			App.LoadFromCloud();
 			Assert.Equal("There is no saved progress in the cloud.", MNPopup.Last.message);
 			MNPopup.Last.Press("OK");
@@ -375,14 +379,14 @@ namespace Water.Tests
 			Scenes.Settle();
 			Assert.True(home != null && App.SessionOrder == 1);
 
-			// A file stands where the data folder was: the cloud can't be written.
-			Directory.Delete(data, true);
-			File.WriteAllText(data, "");
+			// A file stands where the cloud's folder was: the cloud can't be written.
+			Directory.Delete(CloudPrefs.folder, true);
+			File.WriteAllText(CloudPrefs.folder, "");
 			App.SaveToCloud();
 			Assert.Equal(("Error", "Your progress could not be saved in the cloud."), (MNPopup.Last.title, MNPopup.Last.message));
 			MNPopup.Last.Press("OK");
 
-			File.Delete(data);
+			File.Delete(CloudPrefs.folder);
 			App.SaveToCloud();
 			MNPopup.Last.Press("OK");
 			AppController app = App;

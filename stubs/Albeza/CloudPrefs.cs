@@ -1,10 +1,10 @@
-// Stand-in for the maker's cloud key-value store: the "cloud" is a file of its own in the persistent
-// data path. SetBytes queues a value; Synchronize writes the queued values there.
+// Stand-in for the maker's cloud key-value store: the "cloud" is a file of its own in a folder that
+// every device of the player reaches (folder; by default in the system's temp folder). SetBytes
+// queues a value; Synchronize writes the queued values there.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
-using UnityEngine;
 
 namespace Albeza
 {
@@ -12,7 +12,10 @@ namespace Albeza
 	{
 		static readonly Dictionary<string, byte[]> queued = new Dictionary<string, byte[]>();
 
-		static string File => Path.Combine(Application.persistentDataPath, "cloud.json");
+		/// <summary>The account's cloud: one folder for every device, never a device's own data folder.</summary>
+		public static string folder = Path.Combine(Path.GetTempPath(), "water-cloud");
+
+		static string File => Path.Combine(folder, "cloud.json");
 
 		public static byte[] GetBytes(string key) => Read().TryGetValue(key, out byte[] value) ? value : null;
 
@@ -25,6 +28,7 @@ namespace Albeza
 				Dictionary<string, byte[]> cloud = Read();
 				foreach (KeyValuePair<string, byte[]> pair in queued)
 					cloud[pair.Key] = pair.Value;
+				Directory.CreateDirectory(folder);
 				System.IO.File.WriteAllBytes(File, JsonSerializer.SerializeToUtf8Bytes(cloud));
 				queued.Clear();
 				return true;
