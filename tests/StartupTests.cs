@@ -38,7 +38,7 @@ namespace Water.Tests
 		{
 			string data = Game.Start(SystemLanguage.German);
 			string playerClass = SecurePrefs.GetString(AppController.PlayerClassPrefsKey);
-			AlbezaController.Instance.SaveProgress();
+			Host.Pause(true);
 
 			Game.Start(SystemLanguage.Korean, data: data);
 

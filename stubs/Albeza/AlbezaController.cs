@@ -128,6 +128,13 @@ namespace Albeza
 
 		public void SaveProgress() => SecurePrefs.Save();
 
+		/// <summary>A mobile prefs store keeps what was set when the app goes to the background.</summary>
+		void OnApplicationPause(bool pause)
+		{
+			if (pause)
+				SaveProgress();
+		}
+
 		public void DisableInput() => inputEnabled = false;
 
 		public void EnableInput() => inputEnabled = true;
