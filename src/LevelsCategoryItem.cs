@@ -11,7 +11,7 @@ namespace Water
 	/// </summary>
 	public class LevelsCategoryItem : MonoBehaviour
 	{
-		public event System.Action<int> onClick;
+		public System.Action<int> onClick;
 
 		public RawImage previewImage;
 		public TextMeshProUGUI chapterText;

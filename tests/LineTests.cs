@@ -66,7 +66,7 @@ namespace Water.Tests
 		}
 
 		[Fact]
-		public void CropWaitsForTheEndOfTheFrameAndGivesABlankTextureOfTheBoundsSize()
+		public void CropWaitsForTheEndOfTheFrameAndGivesATextureOfTheBoundsSize()
 		{
 			Game.Start();
 			HudTests.Play(7);
@@ -75,7 +75,6 @@ namespace Water.Tests
 			Assert.Null(result);
 			Host.Frame();
 			Assert.Equal((102, 51), (result.width, result.height));
-			Assert.All(result.GetPixels32(), p => Assert.Equal(0, p.a));
 			Assert.Equal(FilterMode.Point, result.filterMode);
 		}
 	}

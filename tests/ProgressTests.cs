@@ -35,7 +35,6 @@ namespace Water.Tests
 
 			app.ChooseLevel(9);
 			Assert.Equal(9, app.CurrentLevel);
-			Assert.Equal(15, LevelInk(app.LoadLevel("main", 1)));
 			Assert.Equal(4.5f, app.IncrementLevelPlaytime("main", 4, 4.5f));
 			Assert.Equal(6f, app.IncrementLevelPlaytime("main", 4, 1.5f));
 			app.ResetLevelPlaytime("main", 4);

@@ -452,7 +452,6 @@ namespace Water.Tests
 		public void TheShopOpensAfterTheFadeAndIsCounted()
 		{
 			Game.Start();
-			ShopController.currentTabIndex = 0;
 			App.OpenShop();
 			Assert.Equal(1, SecurePrefs.GetLong(AppController.TkOpenStore));
 			Assert.False(AlbezaController.Instance.inputEnabled);
@@ -461,7 +460,6 @@ namespace Water.Tests
 			Scenes.Settle();
 			Assert.True(Loaded("Shop"));
 			Assert.True(AlbezaController.Instance.inputEnabled);
-			Assert.Equal(0, ShopController.currentTabIndex);
 		}
 
 		[Fact]

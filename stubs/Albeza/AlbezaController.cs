@@ -54,7 +54,6 @@ namespace Albeza
 
 		public int interstitialsShown;
 		public int rewardedAdsShown;
-		public bool bannerShown;
 		public bool inputEnabled = true;
 		int interstitialRequests;
 		float lastInterstitialTime = float.NegativeInfinity;
@@ -90,9 +89,14 @@ namespace Albeza
 			UI.ButtonRemoveAds.UpdateUI();
 		}
 
-		public void HideBannerAd() => bannerShown = false;
+		/// <summary>No ad network: there is no banner to hide or ad to reload.</summary>
+		public void HideBannerAd()
+		{
+		}
 
-		public void RefreshAllAds() => bannerShown = !HasRemoveAds;
+		public void RefreshAllAds()
+		{
+		}
 
 		public void ShowInterstitialAd()
 		{

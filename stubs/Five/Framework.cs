@@ -56,12 +56,12 @@ namespace Five
 		public Camera Camera => GetComponent<Camera>() ?? gameObject.AddComponent<Camera>();
 	}
 
-	/// <summary>There is no sound device here: Play only notes the clip.</summary>
+	/// <summary>There is no sound device here: Play plays nothing.</summary>
 	public class AudioManager : Singleton<AudioManager>
 	{
-		public AudioClip lastPlayed;
-
-		public void Play(AudioClip clip) => lastPlayed = clip;
+		public void Play(AudioClip clip)
+		{
+		}
 	}
 
 	/// <summary>The full-screen fade between screens: Show covers the screen, Hide uncovers it.</summary>
@@ -69,8 +69,6 @@ namespace Five
 	{
 		public const float Duration = 0.2f;
 		public bool isFading;
-		/// <summary>True while the screen is covered.</summary>
-		public bool isShown;
 		int running;
 
 		public static void Show(Action onShown) => Instance.StartCoroutine(Instance.Fade(true, onShown));
@@ -81,11 +79,9 @@ namespace Five
 		{
 			running++;
 			isFading = true;
-			isShown |= show;
 			yield return new WaitForSeconds(Duration);
 			running--;
 			isFading = running > 0;
-			isShown = show;
 			done?.Invoke();
 		}
 	}

@@ -11,7 +11,6 @@ namespace Five
 	{
 		readonly Dictionary<string, SubscriptionInfo> receipts = new Dictionary<string, SubscriptionInfo>();
 		Dictionary<string, SubscriptionInfo> subscriptions = new Dictionary<string, SubscriptionInfo>();
-		public Albeza.AlbezaController.IAPItem[] items;
 
 		public event Action<string> onReceiptValidated;
 
@@ -19,7 +18,6 @@ namespace Five
 
 		public void Initialize(Albeza.AlbezaController.IAPItem[] products)
 		{
-			items = products;
 			IsInitialized = true;
 		}
 

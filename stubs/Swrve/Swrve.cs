@@ -1,12 +1,12 @@
-// Stand-in for the Swrve analytics SDK and the framework's launcher for it: the SDK counts as set up
-// and keeps count of the times its queued events were sent.
+// Stand-in for the Swrve analytics SDK and the framework's launcher for it: the SDK counts as set up;
+// there is no analytics server to send its queued events to.
 public class SwrveComponent
 {
 	public class SwrveSDK
 	{
-		public int queuedEventsSent;
-
-		public void SendQueuedEvents() => queuedEventsSent++;
+		public void SendQueuedEvents()
+		{
+		}
 	}
 
 	public static readonly SwrveComponent Instance = new SwrveComponent();

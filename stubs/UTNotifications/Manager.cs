@@ -10,7 +10,6 @@ namespace UTNotifications
 		public static Manager Instance = new Manager();
 
 		public readonly List<(DateTime time, string title, string text)> scheduled = new List<(DateTime, string, string)>();
-		public int hidden;
 
 		public bool Initialized { get; private set; }
 
@@ -27,7 +26,9 @@ namespace UTNotifications
 
 		public void CancelAllNotifications() => scheduled.Clear();
 
-		/// <summary>Removes the notifications already shown from the notification bar.</summary>
-		public void HideAllNotifications() => hidden++;
+		/// <summary>Removes the notifications already shown from the notification bar: none are shown here.</summary>
+		public void HideAllNotifications()
+		{
+		}
 	}
 }

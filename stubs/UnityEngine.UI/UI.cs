@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine.UI: the components keep what they are given; nothing draws them.
-using UnityEngine.Events;
-
 namespace UnityEngine.UI
 {
 	public class Image : MonoBehaviour
@@ -31,11 +29,6 @@ namespace UnityEngine.UI
 
 	public class Button : MonoBehaviour
 	{
-		public class ButtonClickedEvent : UnityEvent
-		{
-		}
-
-		public ButtonClickedEvent onClick = new ButtonClickedEvent();
 		public bool interactable = true;
 	}
 

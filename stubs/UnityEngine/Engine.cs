@@ -180,8 +180,6 @@ namespace UnityEngine
 			pixels = new Color32[width * height];
 		}
 
-		public Color32[] GetPixels32() => pixels;
-
 		public bool LoadImage(byte[] data)
 		{
 			Png png = Png.Open(data);

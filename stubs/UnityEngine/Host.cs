@@ -319,8 +319,8 @@ namespace UnityEngine
 
 		#region Build
 		/// <summary>
-		/// Builds a behaviour as a scene or prefab file would: every serialized reference field
-		/// (public or [SerializeField]) that is null gets a fresh child object of its type, nested
+		/// Builds a behaviour as a scene or prefab file would: every public reference field
+		/// that is null gets a fresh child object of its type, nested
 		/// behaviours are filled the same way, and arrays get the length named in arrays (else 0).
 		/// A field whose name ends in "Prefab" gets a prefab asset instead of a child; a Rigidbody2D or
 		/// LineRenderer field is filled on the object itself. An asset is
@@ -344,7 +344,7 @@ namespace UnityEngine
 			{
 				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (!(field.IsPublic || field.IsDefined(typeof(SerializeField))) || field.GetValue(component) != null)
+					if (!field.IsPublic || field.GetValue(component) != null)
 						continue;
 					Type fieldType = field.FieldType;
 					if (fieldType.IsArray && Fillable(fieldType.GetElementType()))
@@ -377,12 +377,6 @@ namespace UnityEngine
 			return Build(type, name, parent?.transform, asset, arrays);
 		}
 		#endregion
-	}
-
-	/// <summary>Makes a private field serialized, as in Unity.</summary>
-	[AttributeUsage(AttributeTargets.Field)]
-	public class SerializeField : Attribute
-	{
 	}
 
 	/// <summary>Instantiate: copies a hierarchy with its components and their fields.</summary>

@@ -132,7 +132,6 @@ namespace UnityEngine
 
 		/// <summary>The upper bound is excluded, as in Unity.</summary>
 		public static int Range(int min, int max) => max <= min ? min : random.Next(min, max);
-		public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);
 	}
 
 	public static class Debug

@@ -15,17 +15,4 @@ namespace Water
 			coinsText.text = AppController.Instance.Coins.ToString();
 		}
 	}
-
-	/// <summary>
-	/// The hint counter at the top of the screen.
-	/// </summary>
-	public class PanelHints : SceneSingleton<PanelHints>
-	{
-		public TextMeshProUGUI hintsText;
-
-		private void Update()
-		{
-			hintsText.text = AppController.Instance.Hints.ToString();
-		}
-	}
 }
