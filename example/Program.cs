@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using Five;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Water;
 using Water.Flows.Views;
 

@@ -18,7 +18,7 @@ namespace Example
 		/// <summary>Call once after Host.Reset, before the Main scene loads.</summary>
 		public static void Install()
 		{
-			MainFlowView view = Host.Build<MainFlowView>("MainFlowView", null, true,
+			MainFlowView view = Host.Build<MainFlowView>("MainFlowView", true,
 				("inkStars", 3), ("stars", 3), ("starEffects", 3), ("confetti", 4), ("animatedTransforms", 2));
 			view.tutorialGacha.gameObject.AddComponent<Image>();
 			foreach (Component face in new Component[] { view.buttonHintFree, view.buttonHintInventory, view.buttonHintBuy, view.buttonHintVideo, view.buttonHintWatchAds })
@@ -81,7 +81,7 @@ namespace Example
 					Host.Build<PanelHints>();
 					break;
 				case "Levels":
-					LevelsController levels = Host.Build<LevelsController>(null, null, false, ("starImages", 3));
+					LevelsController levels = Host.Build<LevelsController>(null, false, ("starImages", 3));
 					levels.comingSoon.SetParent(levels.categoryContent);
 					levels.levelPrefab.starActive = new Sprite { name = "star_active" };
 					levels.levelPrefab.starInactive = new Sprite { name = "star_inactive" };

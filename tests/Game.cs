@@ -54,5 +54,7 @@ namespace Water.Tests
 			Scenes.LoadMain();
 			return data;
 		}
+
+		public static bool Loaded(string scene) => UnityEngine.SceneManagement.SceneManager.GetSceneByName(scene).isLoaded;
 	}
 }

@@ -13,11 +13,6 @@ namespace Water.Tests
 {
 	public class ResultActionsTests
 	{
-		static bool Loaded(string scene)
-		{
-			return SceneManager.GetSceneByName(scene).isLoaded;
-		}
-
 		[Fact]
 		public void NextLevelOpensTheNextLevel()
 		{
@@ -36,18 +31,18 @@ namespace Water.Tests
 			MainFlowView view = CompletionTests.Complete(4, 1f);
 			view.NextLevel();
 			Scenes.Settle();
-			Assert.True(Loaded("TutorialChallenges"));
+			Assert.True(Game.Loaded("TutorialChallenges"));
 			Assert.Equal(4, GameController.Instance.CurrentLevel);
 			Assert.True(SecurePrefs.GetBool(AppController.TutorialChallengesPrefsKey));
 
 			Object.FindObjectOfType<TutorialChallengesController>().Skip();
 			Scenes.Settle();
-			Assert.False(Loaded("TutorialChallenges"));
+			Assert.False(Game.Loaded("TutorialChallenges"));
 			Assert.Equal(5, GameController.Instance.CurrentLevel);
 
 			CompletionTests.Complete(4, 1f).NextLevel();
 			Scenes.Settle();
-			Assert.False(Loaded("TutorialChallenges"));
+			Assert.False(Game.Loaded("TutorialChallenges"));
 		}
 
 		[Fact]
@@ -59,8 +54,8 @@ namespace Water.Tests
 			Assert.Equal(0, AlbezaController.Instance.interstitialsShown);
 			MNPopup.Last.Press("OK");
 			Scenes.Settle();
-			Assert.True(Loaded("Levels"));
-			Assert.False(Loaded("Game"));
+			Assert.True(Game.Loaded("Levels"));
+			Assert.False(Game.Loaded("Game"));
 
 			SecurePrefs.SetLong("star", 72);
 			SecurePrefs.SetBool(AppController.TutorialChallengesPrefsKey, true);
@@ -68,7 +63,7 @@ namespace Water.Tests
 			Scenes.Settle();
 			Assert.Equal(1, AlbezaController.Instance.interstitialsShown);
 			Assert.Equal(30, AppController.Instance.CurrentLevel);
-			Assert.False(Loaded("Game"));
+			Assert.False(Game.Loaded("Game"));
 		}
 
 		[Fact]
@@ -96,7 +91,7 @@ namespace Water.Tests
 				line = DrawController.Instance.Lines.Single();
 				GameController.Instance.View.Home();
 				Scenes.Settle();
-				Assert.False(Loaded("Game"));
+				Assert.False(Game.Loaded("Game"));
 				Assert.True(MainController.Instance.panelHome.gameObject.activeSelf);
 				Assert.Empty(line.colliders);
 				Assert.Equal(string.Empty, errors.ToString());
@@ -108,8 +103,8 @@ namespace Water.Tests
 
 			CompletionTests.Complete(6, 1f).ChooseLevels();
 			Scenes.Settle();
-			Assert.False(Loaded("Game"));
-			Assert.True(Loaded("Levels"));
+			Assert.False(Game.Loaded("Game"));
+			Assert.True(Game.Loaded("Levels"));
 		}
 
 		[Fact]
@@ -120,14 +115,14 @@ namespace Water.Tests
 			Assert.True(view.tutorialGacha.gameObject.activeSelf);
 			view.GachaTutorial();
 			Scenes.Settle();
-			Assert.True(Loaded("Gacha"));
+			Assert.True(Game.Loaded("Gacha"));
 			Assert.False(view.tutorialGacha.gameObject.activeSelf);
 			Assert.Equal("player.tutorial.freePrize", Tracker.Instance.events[^1].id);
 
 			view.Shop();
 			view.Cosmetic();
 			Scenes.Settle();
-			Assert.True(Loaded("Shop") && Loaded("Cosmetic"));
+			Assert.True(Game.Loaded("Shop") && Game.Loaded("Cosmetic"));
 			Assert.Equal(1, SecurePrefs.GetLong(AppController.TkCollectionPush));
 
 			view.ShowRateUs();

@@ -24,8 +24,6 @@ namespace Water.Tests
 
 		static Dictionary<string, object> Logged(string id) => Tracker.Instance.events.Last(e => e.id == id).payload;
 
-		static bool Loaded(string scene) => SceneManager.GetSceneByName(scene).isLoaded;
-
 		static void Subscribe(string plan, double days) => IAPManager.Instance.SetSubscription(new SubscriptionInfo(AppController.IapId(plan), DateTime.UtcNow.AddDays(days)));
 
 		static void Refresh()
@@ -359,7 +357,7 @@ namespace Water.Tests
 			Assert.True(AlbezaController.Instance.AnalyticsConsent && AlbezaController.Instance.AdsConsent);
 			Scenes.Settle();
 			Assert.True(home == null);
-			Assert.True(Loaded("Main") && MainController.Instance != null);
+			Assert.True(Game.Loaded("Main") && MainController.Instance != null);
 		}
 
 		[Fact]
@@ -456,9 +454,9 @@ namespace Water.Tests
 			Assert.Equal(1, SecurePrefs.GetLong(AppController.TkOpenStore));
 			Assert.False(AlbezaController.Instance.inputEnabled);
 			Host.Frame();
-			Assert.False(Loaded("Shop"));
+			Assert.False(Game.Loaded("Shop"));
 			Scenes.Settle();
-			Assert.True(Loaded("Shop"));
+			Assert.True(Game.Loaded("Shop"));
 			Assert.True(AlbezaController.Instance.inputEnabled);
 		}
 
@@ -466,7 +464,6 @@ namespace Water.Tests
 		public void TheShopOpensOnTheCoinTabOnlyOnceEveryBundleIsBought()
 		{
 			Game.Start();
-			ShopController.currentTabIndex = 0;
 			Buy("bundle.1");
 			Buy(AppController.IAPBundleStarter);
 			Buy(AppController.IAPBundleSuper);
@@ -487,7 +484,7 @@ namespace Water.Tests
 			App.OpenSettings();
 			Assert.False(AlbezaController.Instance.inputEnabled);
 			Scenes.Settle();
-			Assert.True(Loaded("Cosmetic") && Loaded("Settings"));
+			Assert.True(Game.Loaded("Cosmetic") && Game.Loaded("Settings"));
 			Assert.True(AlbezaController.Instance.inputEnabled);
 
 			CosmeticItem glass = Cosmetics.GetGlass("glass-dracula");
@@ -495,7 +492,7 @@ namespace Water.Tests
 			App.OpenCosmeticPromo(glass, "dracula", iapId);
 			Assert.Equal((glass, "dracula", iapId), (CosmeticPromoController.cosmeticItem, CosmeticPromoController.id, CosmeticPromoController.iapId));
 			Host.Frame();
-			Assert.True(Loaded("CosmeticPromo"));
+			Assert.True(Game.Loaded("CosmeticPromo"));
 		}
 
 		[Fact]
@@ -505,11 +502,11 @@ namespace Water.Tests
 			bool closed = false;
 			App.ShowNotEnoughCoins(() => closed = true);
 			Host.Frames(2);
-			Assert.True(Loaded("NotEnoughCoins"));
+			Assert.True(Game.Loaded("NotEnoughCoins"));
 			NotEnoughCoinsController.Instance.Close();
 			Assert.True(closed);
 			Host.Frame();
-			Assert.False(Loaded("NotEnoughCoins"));
+			Assert.False(Game.Loaded("NotEnoughCoins"));
 		}
 
 		[Fact]

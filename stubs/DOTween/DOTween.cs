@@ -1,6 +1,6 @@
 // Stand-in for DG.Tweening (DOTween): a tween runs over frames for its duration (Host.Frame
 // advances it), then sets its end value and calls OnComplete. Sequences play their parts in turn
-// and can loop. Eases are kept but the curve stays linear. A tween whose target is destroyed stops.
+// and can loop. Every curve is linear, whatever the ease. A tween whose target is destroyed stops.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,7 +13,6 @@ namespace DG.Tweening
 
 	public enum Ease
 	{
-		Linear,
 		InQuad,
 		OutBack
 	}
@@ -27,7 +26,6 @@ namespace DG.Tweening
 		internal int loopsDone;
 		internal bool started;
 		internal bool inSequence;
-		internal Ease ease;
 		internal TweenCallback onComplete;
 
 		internal virtual bool Targets(object o) => ReferenceEquals(target, o);
@@ -91,7 +89,6 @@ namespace DG.Tweening
 
 		internal override float Step(float dt)
 		{
-			started = true;
 			float left = dt;
 			while (current < parts.Count)
 			{
@@ -121,20 +118,7 @@ namespace DG.Tweening
 		public static bool IsTweening(object targetOrId, bool alsoCheckIfIsPlaying = false) => playing.Any(t => t.Targets(targetOrId));
 
 		/// <summary>Stops the tweens on the target, a sequence with a part on it included.</summary>
-		public static int Kill(object targetOrId, bool complete = false)
-		{
-			List<Tween> found = playing.Where(t => t.Targets(targetOrId)).ToList();
-			foreach (Tween t in found)
-			{
-				playing.Remove(t);
-				if (complete && t is Tweener tweener)
-				{
-					tweener.apply?.Invoke(1f);
-					tweener.onComplete?.Invoke();
-				}
-			}
-			return found.Count;
-		}
+		internal static int Kill(object targetOrId) => playing.RemoveAll(t => t.Targets(targetOrId));
 
 		internal static T Add<T>(T tween) where T : Tween
 		{
@@ -178,11 +162,7 @@ namespace DG.Tweening
 
 	public static class TweenSettingsExtensions
 	{
-		public static T SetEase<T>(this T t, Ease ease) where T : Tween
-		{
-			t.ease = ease;
-			return t;
-		}
+		public static T SetEase<T>(this T t, Ease ease) where T : Tween => t;
 
 		public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
 		{
@@ -243,7 +223,8 @@ namespace DG.Tweening
 				t => target.rotation = new Quaternion { eulerAngles = from + punch * Shake(t, vibrato) });
 		}
 
-		public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target, complete);
+		/// <summary>Stops the target's tweens where they are (complete = false is all the game asks for).</summary>
+		public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target);
 
 		public static Tweener DOFade(this CanvasGroup target, float endValue, float duration)
 		{

@@ -71,11 +71,11 @@ namespace Five
 		public bool isFading;
 		int running;
 
-		public static void Show(Action onShown) => Instance.StartCoroutine(Instance.Fade(true, onShown));
+		public static void Show(Action onShown) => Instance.StartCoroutine(Instance.Fade(onShown));
 
-		public static void Hide(Action onHidden = null) => Instance.StartCoroutine(Instance.Fade(false, onHidden));
+		public static void Hide(Action onHidden = null) => Instance.StartCoroutine(Instance.Fade(onHidden));
 
-		IEnumerator Fade(bool show, Action done)
+		IEnumerator Fade(Action done)
 		{
 			running++;
 			isFading = true;

@@ -15,11 +15,10 @@ namespace UnityEngine.UI
 	public class Slider : MonoBehaviour
 	{
 		float current;
-		public float minValue;
 		public float maxValue = 1f;
 
-		/// <summary>Kept between minValue and maxValue, as in Unity.</summary>
-		public float value { get => current; set => current = Mathf.Clamp(value, minValue, maxValue); }
+		/// <summary>Kept between 0 and maxValue, as in Unity.</summary>
+		public float value { get => current; set => current = Mathf.Clamp(value, 0, maxValue); }
 	}
 
 	public class ScrollRect : MonoBehaviour

@@ -130,7 +130,7 @@ namespace UnityEngine
 			{
 				Texture2D texture = new Texture2D(1, 1);
 				texture.LoadImage(File.ReadAllBytes(file + ".png"));
-				loaded = typeof(T) == typeof(Sprite) ? new Sprite { texture = texture } : texture;
+				loaded = typeof(T) == typeof(Sprite) ? new Sprite() : texture;
 			}
 			if (loaded != null)
 				cache[(path, typeof(T))] = loaded;
@@ -155,7 +155,6 @@ namespace UnityEngine
 
 	public class Sprite : Object
 	{
-		public Texture2D texture;
 	}
 
 	public class AudioClip : Object
@@ -298,7 +297,6 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None,
 		Escape
 	}
 
@@ -309,14 +307,12 @@ namespace UnityEngine
 		French,
 		German,
 		Japanese,
-		Korean,
-		Spanish
+		Korean
 	}
 
 	public enum TextureFormat
 	{
-		ARGB32,
-		RGBA32
+		ARGB32
 	}
 
 	public enum FilterMode

@@ -12,14 +12,6 @@ namespace UnityEngine.Events
 	public abstract class UnityEventBase
 	{
 		protected readonly List<Delegate> listeners = new List<Delegate>();
-
-		/// <summary>Instantiate's copy: listeners on copied objects are pointed at the copies.</summary>
-		internal UnityEventBase Copy(Func<Delegate, Delegate> map)
-		{
-			UnityEventBase copy = (UnityEventBase)Activator.CreateInstance(GetType());
-			copy.listeners.AddRange(listeners.Select(map));
-			return copy;
-		}
 	}
 
 	public class UnityEvent : UnityEventBase

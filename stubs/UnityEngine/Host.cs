@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
-using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -18,15 +17,15 @@ namespace UnityEngine
 		internal static readonly List<GameObject> gameObjects = new List<GameObject>();
 		internal static readonly List<Behaviour> behaviours = new List<Behaviour>();
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
-		static readonly List<Object> destroyQueue = new List<Object>();
+		static readonly List<GameObject> destroyQueue = new List<GameObject>();
 		static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
 
-		public const float DefaultDeltaTime = 1f / 30f;
+		const float DeltaTime = 1f / 30f;
 
 		/// <summary>One frame of the player loop.</summary>
-		public static void Frame(float deltaTime = DefaultDeltaTime)
+		public static void Frame()
 		{
-			Time.Advance(deltaTime);
+			Time.Advance(DeltaTime);
 			SceneManager.ProcessPending();
 			foreach (Behaviour b in behaviours.ToList())
 			{
@@ -57,8 +56,8 @@ namespace UnityEngine
 				}
 			}
 			coroutines.RemoveAll(c => c.done);
-			foreach (Object o in destroyQueue.ToList())
-				DestroyNow(o);
+			foreach (GameObject go in destroyQueue.ToList())
+				DestroyNow(go);
 			destroyQueue.Clear();
 			Input.EndFrame();
 		}
@@ -153,13 +152,17 @@ namespace UnityEngine
 		/// <summary>Awake once, then OnEnable, for a behaviour whose object is live and active.</summary>
 		internal static void Activate(Behaviour b)
 		{
-			if (!b.awoken)
-			{
-				b.awoken = true;
-				Send(b, "Awake");
-			}
+			AwakeOnce(b);
 			if (b.IsActiveAndEnabled)
 				Send(b, "OnEnable");
+		}
+
+		static void AwakeOnce(Behaviour b)
+		{
+			if (b.awoken)
+				return;
+			b.awoken = true;
+			Send(b, "Awake");
 		}
 
 		internal static void Refresh(GameObject go, List<Behaviour> wasActive)
@@ -167,11 +170,8 @@ namespace UnityEngine
 			foreach (Behaviour b in go.Behaviours().ToList())
 			{
 				bool was = wasActive.Contains(b);
-				if (!b.awoken && b.gameObject.IsLive && b.gameObject.activeInHierarchy)
-				{
-					b.awoken = true;
-					Send(b, "Awake");
-				}
+				if (b.gameObject.IsLive && b.gameObject.activeInHierarchy)
+					AwakeOnce(b);
 				Refresh(b, was);
 			}
 		}
@@ -189,35 +189,19 @@ namespace UnityEngine
 		#endregion
 
 		#region Destroy
-		internal static void QueueDestroy(Object o)
+		internal static void QueueDestroy(GameObject go)
 		{
-			o.pendingDestroy = true;
-			if (o is GameObject go)
-				foreach (Transform child in go.transform)
-					QueueDestroy(child.gameObject);
-			destroyQueue.Add(o);
+			go.pendingDestroy = true;
+			foreach (Transform child in go.transform)
+				QueueDestroy(child.gameObject);
+			destroyQueue.Add(go);
 		}
 
 		/// <summary>OnDisable and OnDestroy for the object and its children, then it is gone.</summary>
-		internal static void DestroyNow(Object o)
+		internal static void DestroyNow(GameObject go)
 		{
-			if (o.destroyed)
+			if (go.destroyed)
 				return;
-			if (o is Component c)
-			{
-				if (c is Behaviour b)
-				{
-					if (b.IsActiveAndEnabled)
-						Send(b, "OnDisable");
-					if (b.awoken)
-						Send(b, "OnDestroy");
-					behaviours.Remove(b);
-				}
-				c.gameObject.components.Remove(c);
-				c.destroyed = true;
-				return;
-			}
-			GameObject go = (GameObject)o;
 			foreach (Transform child in go.transform)
 				DestroyNow(child.gameObject);
 			foreach (Behaviour b in go.components.OfType<Behaviour>().ToList())
@@ -326,9 +310,9 @@ namespace UnityEngine
 		/// LineRenderer field is filled on the object itself. An asset is
 		/// in no scene and gets no messages; Instantiate makes live copies of it.
 		/// </summary>
-		public static T Build<T>(string name = null, Transform parent = null, bool asset = false, params (string field, int length)[] arrays) where T : Component
+		public static T Build<T>(string name = null, bool asset = false, params (string field, int length)[] arrays) where T : Component
 		{
-			return (T)Build(typeof(T), name ?? typeof(T).Name, parent, asset, arrays.ToDictionary(a => a.field, a => a.length));
+			return (T)Build(typeof(T), name ?? typeof(T).Name, null, asset, arrays.ToDictionary(a => a.field, a => a.length));
 		}
 
 		static Component Build(Type type, string name, Transform parent, bool asset, Dictionary<string, int> arrays)
@@ -450,10 +434,6 @@ namespace UnityEngine
 					foreach (object item in list)
 						newList.Add(CopyValue(item, map));
 					return newList;
-				case UnityEventBase e:
-					return e.Copy(d => (Delegate)CopyValue(d, map));
-				case Delegate d when d.Target is Object target && map.TryGetValue(target, out Object newTarget):
-					return Delegate.CreateDelegate(d.GetType(), newTarget, d.Method);
 				default:
 					return value;
 			}

@@ -34,8 +34,6 @@ namespace UnityEngine
 		public override int GetHashCode() => base.GetHashCode();
 		public override string ToString() => name;
 
-		public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
-
 		public static T Instantiate<T>(T original, Transform parent) where T : Object
 		{
 			if (original is GameObject go)
@@ -54,8 +52,6 @@ namespace UnityEngine
 				return;
 			if (obj is GameObject go)
 				Host.QueueDestroy(go);
-			else if (obj is Component c)
-				Host.QueueDestroy(c);
 			else
 				obj.destroyed = true;
 		}
@@ -83,8 +79,6 @@ namespace UnityEngine
 		/// <summary>The scene of a root object; children use their root's. Null for a prefab asset.</summary>
 		internal SceneData ownScene;
 		public Transform transform { get; }
-
-		public GameObject() : this("GameObject") { }
 
 		public GameObject(string name)
 		{
@@ -229,11 +223,7 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(IEnumerator routine) => Host.StartCoroutine(this, routine);
 	}
 
-	public class YieldInstruction
-	{
-	}
-
-	public class Coroutine : YieldInstruction
+	public class Coroutine
 	{
 		internal MonoBehaviour owner;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
@@ -242,13 +232,13 @@ namespace UnityEngine
 		internal bool done;
 	}
 
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal readonly float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction
+	public sealed class WaitForEndOfFrame
 	{
 	}
 }

@@ -25,14 +25,8 @@ namespace UnityEngine
 			startFrame = Time.frameCount;
 		}
 
-		/// <summary>Host side: the stand-in that answers for a host name (null: none answers).</summary>
-		public static void Serve(string host, Func<string, string> server)
-		{
-			if (server == null)
-				servers.Remove(host);
-			else
-				servers[host] = server;
-		}
+		/// <summary>Host side: the stand-in that answers for a host name.</summary>
+		public static void Serve(string host, Func<string, string> server) => servers[host] = server;
 
 		internal static void Reset()
 		{

@@ -7,30 +7,26 @@ namespace UnityEngine.Purchasing
 	public enum Result
 	{
 		True,
-		False,
-		Unsupported
+		False
 	}
 
 	public class SubscriptionInfo
 	{
 		readonly string productId;
 		readonly DateTime expireDate;
-		readonly bool freeTrial;
-		readonly bool introductoryPricePeriod;
 
-		public SubscriptionInfo(string productId, DateTime expireDate, bool freeTrial = false, bool introductoryPricePeriod = false)
+		public SubscriptionInfo(string productId, DateTime expireDate)
 		{
 			this.productId = productId;
 			this.expireDate = expireDate;
-			this.freeTrial = freeTrial;
-			this.introductoryPricePeriod = introductoryPricePeriod;
 		}
 
 		public string getProductId() => productId;
 		public DateTime getExpireDate() => expireDate;
 		public Result isSubscribed() => DateTime.UtcNow < expireDate ? Result.True : Result.False;
-		public Result isFreeTrial() => freeTrial ? Result.True : Result.False;
-		public Result isIntroductoryPricePeriod() => introductoryPricePeriod ? Result.True : Result.False;
+		/// <summary>The stand-in's receipts are plain paid periods: no free trial, no introductory price.</summary>
+		public Result isFreeTrial() => Result.False;
+		public Result isIntroductoryPricePeriod() => Result.False;
 
 		public TimeSpan getRemainingTime()
 		{

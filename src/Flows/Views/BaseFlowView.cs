@@ -1,3 +1,4 @@
+using System;
 using Five;
 using Hcg;
 using UnityEngine;
@@ -22,15 +23,7 @@ namespace Water.Flows.Views
 		public virtual void Home()
 		{
 			SecurePrefs.AddLong(AppController.TkHomePush);
-			HcgController.Instance.DisableInput();
-			PanelFade.Show(() =>
-			{
-				HcgController.Instance.EnableInput();
-				DrawController.Instance.ClearLines();
-				AppController.Instance.ClearSpawnedObjects();
-				SceneManager.UnloadSceneAsync("Game");
-				MainController.Instance.Start();
-			});
+			LeaveGame(() => MainController.Instance.Start());
 		}
 
 		/// <summary>
@@ -40,6 +33,18 @@ namespace Water.Flows.Views
 		{
 			string gameClass = GameController.Instance.CurrentGameClass;
 			long level = GameController.Instance.CurrentLevel;
+			LeaveGame(() =>
+			{
+				GameController.SetGameInfo(gameClass, level);
+				SceneManager.LoadScene("Game", LoadSceneMode.Additive);
+			});
+		}
+
+		/// <summary>
+		/// Under the fade, returns the level's lines and spawned objects, unloads the Game scene, then goes on.
+		/// </summary>
+		private static void LeaveGame(Action then)
+		{
 			HcgController.Instance.DisableInput();
 			PanelFade.Show(() =>
 			{
@@ -47,8 +52,7 @@ namespace Water.Flows.Views
 				DrawController.Instance.ClearLines();
 				AppController.Instance.ClearSpawnedObjects();
 				SceneManager.UnloadSceneAsync("Game");
-				GameController.SetGameInfo(gameClass, level);
-				SceneManager.LoadScene("Game", LoadSceneMode.Additive);
+				then();
 			});
 		}
 	}
