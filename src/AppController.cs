@@ -925,6 +925,7 @@ namespace Water {
 			while (!www.isDone) {
 				if (timeout > 10f) {
 					isTimeout = true;
+					www.Dispose();
 					break;
 				}
 				timeout += Time.unscaledDeltaTime;

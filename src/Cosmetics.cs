@@ -550,6 +550,7 @@ namespace Water
             glass_gingerbread.faceHappy = "emotions_ginger-02";
             glass_gingerbread.faceExcited = "emotions_ginger-01";
             glass_gingerbread.isLimited = LIMITED;
+            glass_gingerbread.remoteVarsCollection = water_gingerbread.remoteVarsCollection;
             {
                 allGlasses[17] = glass_gingerbread;
             }
@@ -563,6 +564,7 @@ namespace Water
             glass_grinch.faceHappy = "emotions_grinch-02";
             glass_grinch.faceExcited = "emotions_grinch-01";
             glass_grinch.isLimited = LIMITED;
+            glass_grinch.remoteVarsCollection = water_Grinch.remoteVarsCollection;
             {
                 allGlasses[18] = glass_grinch;
             }
@@ -576,6 +578,7 @@ namespace Water
             glass_rudolph.faceHappy = "emotions_rudolph-02";
             glass_rudolph.faceExcited = "emotions_rudolph-01";
             glass_rudolph.isLimited = LIMITED;
+            glass_rudolph.remoteVarsCollection = water_Rudolph.remoteVarsCollection;
             {
                 allGlasses[19] = glass_rudolph;
             }
@@ -589,6 +592,7 @@ namespace Water
             glass_santa.faceHappy = "emotions_santa-02";
             glass_santa.faceExcited = "emotions_santa-01";
             glass_santa.isLimited = LIMITED;
+            glass_santa.remoteVarsCollection = water_Santa.remoteVarsCollection;
             {
                 allGlasses[20] = glass_santa;
             }
@@ -602,6 +606,7 @@ namespace Water
             glass_snowman.faceHappy = "emotions_snowman-02";
             glass_snowman.faceExcited = "emotions_snowman-01";
             glass_snowman.isLimited = LIMITED;
+            glass_snowman.remoteVarsCollection = water_Snowman.remoteVarsCollection;
             {
                 allGlasses[21] = glass_snowman;
             }

@@ -40,8 +40,12 @@ namespace Water.Tests
 
 			Assert.Equal(1000, Cosmetics.GetWater("water-02").GetPrice());
 			Assert.Equal(10000, Cosmetics.GetGlass("glass-dracula").GetPrice());
-			RemoteVars.Add("dracula", "glass-dracula.price", 7000);
-			Assert.Equal(7000, Cosmetics.GetGlass("glass-dracula").GetPrice());
+			// A seasonal glass reads its price from its pack's collection.
+			foreach (string pack in new[] { "dracula", "gingerbread", "grinch", "rudolph", "santa", "snowman" })
+			{
+				RemoteVars.Add(pack, "glass-" + pack + ".price", 7000);
+				Assert.Equal(7000, Cosmetics.GetGlass("glass-" + pack).GetPrice());
+			}
 		}
 	}
 }

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class WWW
+	public class WWW : IDisposable
 	{
 		static readonly Dictionary<string, Func<string, string>> servers = new Dictionary<string, Func<string, string>>();
 		readonly string url;
@@ -43,6 +43,9 @@ namespace UnityEngine
 				return answered;
 			}
 		}
+
+		/// <summary>Aborts the request: no answer is fetched after this.</summary>
+		public void Dispose() => answered = true;
 
 		public string error => isDone ? failure : null;
 		public string text => isDone ? reply : null;
