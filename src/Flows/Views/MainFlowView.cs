@@ -12,8 +12,6 @@ using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-#pragma warning disable 0219
-
 namespace Water.Flows.Views
 {
 	/// <summary>
@@ -343,7 +341,7 @@ namespace Water.Flows.Views
 			panelGame.gameObject.SetActive(true);
 			panelResult.gameObject.SetActive(false);
 			tutorialGacha.gameObject.SetActive(false);
-			string text = levelText.text = resultLevelText.text = Localization.GetText("level_title", new Dictionary<string, string>
+			levelText.text = resultLevelText.text = Localization.GetText("level_title", new Dictionary<string, string>
 			{
 				{
 					"0", GameController.Instance.CurrentLevel.ToString()
@@ -422,13 +420,13 @@ namespace Water.Flows.Views
 			}
 			if (LevelController.Instance.Metadata != null)
 			{
-				float ink = (float)LevelController.Instance.Metadata.data.ink;
-				float num = Mathf.Max(0f, ink - DrawController.Instance.InkUsed);
+				float ink = LevelController.Instance.Metadata.data.ink;
+				float inkLeft = Mathf.Max(0f, ink - DrawController.Instance.InkUsed);
 				this.ink.maxValue = ink;
-				this.ink.value = num;
+				this.ink.value = inkLeft;
 				// The shown percentage is remaining ink over total ink. With ink 200 and 50 used,
 				// it reads "75%". If the ink value is 0, this divides by zero.
-				this.inkText.text = Mathf.RoundToInt(num / ink * 100f).ToString() + "%";
+				this.inkText.text = Mathf.RoundToInt(inkLeft / ink * 100f).ToString() + "%";
 			}
 			int starReceived = LevelController.Instance.Flow.GetStarReceived();
 			for (int i = 0; i < this.inkStars.Length; i++)
@@ -438,7 +436,7 @@ namespace Water.Flows.Views
 			long hints = AppController.Instance.Hints;
 			if (this.lastHints != hints)
 			{
-				string text = this.hintQuantityText.text = (this.panelHintQuantityText.text = hints.ToString());
+				this.hintQuantityText.text = this.panelHintQuantityText.text = hints.ToString();
 				this.lastHints = hints;
 			}
 			UpdateButtonHint();
@@ -472,7 +470,7 @@ namespace Water.Flows.Views
 						Sequence sequence = DOTween.Sequence();
 						sequence.Append(rectTransform.DOPunchRotation(Vector3.forward * -10f, 0.1f, 10, 1f));
 						sequence.Append(rectTransform.DOPunchRotation(Vector3.forward * 10f, 0.1f, 10, 1f));
-						sequence.Play<Sequence>();
+						sequence.Play();
 						playerIdleDuration -= 3f;
 					}
 				}
@@ -566,14 +564,14 @@ namespace Water.Flows.Views
 			float totalPlaytime = AppController.Instance.IncrementLevelPlaytime("main", currentLevel, playtime);
 			this.ApplyStarsToLevel(starReceived, totalPlaytime);
 			bool isWatchedCompleteStars = false;
-			int num = RemoteVars.Get<int>("ads", "complete_stars");
+			int completeStarsMode = RemoteVars.Get<int>("ads", "complete_stars");
 			// The extra-star offer appears only for a run that ended on exactly 2 stars, on a
 			// level not already at 3, and only while the remote switch is positive.
-			if (starReceived == 2 && stars <= 2 && num > 0)
+			if (starReceived == 2 && stars <= 2 && completeStarsMode > 0)
 			{
 				bool isDone = false;
 				yield return Wait.For(2f);
-				if (num == 1)
+				if (completeStarsMode == 1)
 				{
 					SceneManager.LoadScene("CompleteStars", LoadSceneMode.Additive);
 				}
@@ -583,12 +581,12 @@ namespace Water.Flows.Views
 				}
 				// The scene name checked here must match the one loaded just above:
 				// "CompleteStars" when the remote value is 1, otherwise "PreviewAnswer".
-				while (!SceneManager.GetSceneByName(num != 1 ? "PreviewAnswer" : "CompleteStars").isLoaded)
+				while (!SceneManager.GetSceneByName(completeStarsMode != 1 ? "PreviewAnswer" : "CompleteStars").isLoaded)
 				{
 					yield return null;
 				}
 				HcgController.Instance.EnableInput();
-				if (num != 1)
+				if (completeStarsMode != 1)
 				{
 					// In the preview path, only a declined ad ends the wait. If the ad is watched,
 					// isDone stays false and this coroutine keeps waiting on the loop below.
@@ -631,16 +629,16 @@ namespace Water.Flows.Views
 			showRateUs = false;
 			if ((!isTutorialGacha) && !SecurePrefs.GetBool("rate") && (currentLevel >= RemoteVars.Get<int>("rate", "level")))
 			{
-				int num3 = SecurePrefs.GetInt("rate_counter");
-				if (num3 == 0)
+				int rateCounter = SecurePrefs.GetInt("rate_counter");
+				if (rateCounter == 0)
 				{
 					showRateUs = true;
 				}
 				// The counter cycles from 0 up to the "rate"/"iter" value. The prompt shows only
 				// on the pass that starts at 0. With iter = 3, it shows on the 1st, 4th and 7th
 				// eligible completion.
-				num3 = SecurePrefs.AddInt("rate_counter", 1);
-				if (num3 >= RemoteVars.Get<int>("rate", "iter"))
+				rateCounter = SecurePrefs.AddInt("rate_counter", 1);
+				if (rateCounter >= RemoteVars.Get<int>("rate", "iter"))
 				{
 					SecurePrefs.SetInt("rate_counter", 0);
 				}
