@@ -342,7 +342,7 @@ namespace Water {
 		public int ChapterCount {
 			get {
 				// Partial chapters count, e.g. 25 levels give 3 chapters.
-				return Mathf.CeilToInt((float)levelCount / (float)LevelsPerChapter);
+				return Mathf.CeilToInt((float)levelCount / LevelsPerChapter);
 			}
 		}
 
@@ -521,7 +521,7 @@ namespace Water {
 				userProperties["user.coinFromVideoStore"] = SecurePrefs.GetLong(TkCoinFromVideoStore).ToString();
 				userProperties["user.hint"] = Hints.ToString();
 				userProperties["user.hintUsage"] = SecurePrefs.GetLong(TkHintUsage).ToString();
-				userProperties["user.hintFromIAP"] = SecurePrefs.GetLong(TkHintFromIAP).ToString(); ;
+				userProperties["user.hintFromIAP"] = SecurePrefs.GetLong(TkHintFromIAP).ToString();
 				userProperties["user.hintFromSpin"] = SecurePrefs.GetLong(TkHintFromSpin).ToString();
 				userProperties["user.totalStar"] = CurrentStars.ToString();
 				userProperties["user.clickNoAds"] = SecurePrefs.GetLong(TkClickNoAds).ToString();
@@ -1303,7 +1303,7 @@ namespace Water {
 			}
 
 			// the first one in each chapter is always unlocked when chapter is unlocked
-			if (level % 10 == 1) {
+			if (level % LevelsPerChapter == 1) {
 				return true;
 			}
 
@@ -1435,7 +1435,7 @@ namespace Water {
 
 		public int GetLevelChapter(long level) {
 			// Level 10 is chapter 1 and level 11 is chapter 2.
-			return Mathf.CeilToInt((float)level / (float)LevelsPerChapter);
+			return Mathf.CeilToInt((float)level / LevelsPerChapter);
 		}
 
 		public void CompleteLevel(long level, int stars, float totalActivePlaytime) {

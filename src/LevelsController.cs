@@ -55,8 +55,8 @@ namespace Water
 				int totalStar = 0;
 				// Chapter 3 gives firstLevel 21 and lastLevel 30; each level holds at most 3
 				// stars, so a chapter shows out of 30.
-				int firstLevel = (i - 1) * 10 + 1;
-				int lastLevel = i * 10;
+				int firstLevel = (i - 1) * AppController.LevelsPerChapter + 1;
+				int lastLevel = i * AppController.LevelsPerChapter;
 				for (int l = firstLevel; l <= lastLevel; l++)
 					totalStar += AppController.Instance.GetLevelStars(l);
 
@@ -64,7 +64,7 @@ namespace Water
 				LevelsCategoryItem item = Instantiate(categoryPrefab, this.categoryContent);
 				item.gameObject.SetActive(true);
 				item.SetContent(
-					i, AppController.Instance.GetLevelPreview(firstLevel), $"{firstLevel}-{lastLevel}", $"{totalStar}/{3 * 10}", firstLevel, unlocked);
+					i, AppController.Instance.GetLevelPreview(firstLevel), $"{firstLevel}-{lastLevel}", $"{totalStar}/{3 * AppController.LevelsPerChapter}", firstLevel, unlocked);
 				item.onClick += Item_onClick;
 
 				if (unlocked)
@@ -190,13 +190,13 @@ namespace Water
 				panelLevels.gameObject.SetActive(true);
 				ClearLevels();
 
-				int firstLevel = (chapter - 1) * 10 + 1;
-				int lastLevel = chapter * 10;
+				int firstLevel = (chapter - 1) * AppController.LevelsPerChapter + 1;
+				int lastLevel = chapter * AppController.LevelsPerChapter;
 				this.levelText.text = "level_title".GetText(new Dictionary<string, string>() { { "0", $"{firstLevel}-{lastLevel}" } }).ToUpper();
 
 				int levelCompleted = 0;
 				int totalStar = 0;
-				for (int i = 0; i < 10; i++)
+				for (int i = 0; i < AppController.LevelsPerChapter; i++)
 				{
 					// firstLevel is read here and then advanced by AddLevel(firstLevel++), so each
 					// pass handles the next level.
@@ -212,10 +212,10 @@ namespace Water
 					StartCoroutine(SnapLevel(levelCompleted));
 				}
 
-				this.levelStarText.text = $"{totalStar}/{3 * 10}";
-				this.levelCompletedBar.maxValue = 10;
+				this.levelStarText.text = $"{totalStar}/{3 * AppController.LevelsPerChapter}";
+				this.levelCompletedBar.maxValue = AppController.LevelsPerChapter;
 				this.levelCompletedBar.value = levelCompleted;
-				this.levelCompletedText.text = $"{levelCompleted}/{10}";
+				this.levelCompletedText.text = $"{levelCompleted}/{AppController.LevelsPerChapter}";
 
 			});
 		}
