@@ -57,7 +57,7 @@ namespace Water.Tests
 			});
 		}
 
-		// J10
+		// Purchases
 		[Fact]
 		public void ACoinPackReceiptPaysItsRemoteAmountAndTheTrackerSeesIt()
 		{
@@ -126,7 +126,7 @@ namespace Water.Tests
 			Assert.Equal(AppController.IapId(AppController.IAPSubscriptionMonthly), App.SubscriptionId);
 		}
 
-		// J11
+		// Subscription
 		[Fact]
 		public void AnActiveSubscriptionGivesADailyRewardThatRedeemsOnce()
 		{
@@ -250,7 +250,7 @@ namespace Water.Tests
 			Assert.Empty(scheduled);
 		}
 
-		// J12
+		// Coins and hints
 		[Fact]
 		public void CoinsAndHintsCountTheirSourcesAndCoinEventsHavePositiveAmounts()
 		{
@@ -280,7 +280,7 @@ namespace Water.Tests
 			Assert.Equal(1f, PanelHints.Instance.transform.localScale.x, 3);
 		}
 
-		// J13
+		// Ads
 		[Fact]
 		public void ARewardedVideoPaysAndHoldsInterstitialsBackForTheDelay()
 		{
@@ -330,7 +330,7 @@ namespace Water.Tests
 			Assert.Equal(AlbezaController.InterstitialMethod.Timer, ads.interstitialMethod);
 		}
 
-		// J14
+		// Cloud save
 		[Fact]
 		public void ACloudSaveIsRestoredOnAnotherDeviceKeepingItsConsentsAndMainReloads()
 		{
@@ -394,7 +394,7 @@ namespace Water.Tests
 			Assert.Empty(MNPopup.shown);
 		}
 
-		// J16
+		// Analytics
 		[Fact]
 		public void ACompletedLevelReachesFacebookAndItsEventCarriesLevelAndStars()
 		{
@@ -445,7 +445,7 @@ namespace Water.Tests
 			Assert.Equal(new[] { "45s", "60s", "00:01:01", "01:02:05", "01:00:00" }, new long[] { 45, 60, 61, 3725, 90000 }.Select(AppController.SecondsToTimer));
 		}
 
-		// J17
+		// Screens
 		[Fact]
 		public void TheShopOpensAfterTheFadeAndIsCounted()
 		{
